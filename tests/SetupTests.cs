@@ -58,9 +58,9 @@ public class SetupTests : IDisposable
 	[InlineData("/s", new[] { "/i VCRedist.msi /quiet", "/i OnScreenDisplay.msi /quiet" })]
 	[InlineData("/Update", new[] { "/favms OnScreenDisplay.msi /norestart" })]
 	[InlineData("/UNINSTALL", new[] { "/uninstall OnScreenDisplay.msi /passive" })]
-	public void SwitchesRunSilentlyAndRemoveKey(string option, string[] expected)
+	public void SwitchesRunSilentlyAndRemoveKeyWithSubkeys(string option, string[] expected)
 	{
-		Registry.CurrentUser.CreateSubKey(OSDKey).Close();
+		Registry.CurrentUser.CreateSubKey(OSDKey + @"\Sub").Close();
 
 		OSDSetup.Main(new[] { option });
 

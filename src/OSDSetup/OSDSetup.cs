@@ -73,9 +73,8 @@ namespace ObveRel
 		
 		public void RemoveRegistryKey()
 		{
-			// Passing false means a missing key raises no error. The call still throws if the key
-			// has subkeys.
-			Registry.CurrentUser.DeleteSubKey(@"Software\LGE\OSD",false);
+			// Passing false means a missing key raises no error.
+			Registry.CurrentUser.DeleteSubKeyTree(@"Software\LGE\OSD",false);
 		}
 		
 		public void SetupVCRedist()
