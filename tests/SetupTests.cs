@@ -71,8 +71,9 @@ public class SetupTests : IDisposable
 	[Fact]
 	public void SetupTypeOutsideRangeRunsInteractiveInstall()
 	{
-		new OSDSetup().StartOSDSetup(5);
-		new OSDSetup().StartOSDSetup(0);
+		OSDSetup setup = new OSDSetup();
+		setup.StartOSDSetup(5);
+		setup.StartOSDSetup(0);
 
 		Assert.Equal(new[] { "/i OnScreenDisplay.msi", "/i OnScreenDisplay.msi" }, Log(2));
 	}
