@@ -56,7 +56,7 @@ public class SetupTests : IDisposable
 
 	[Theory]
 	[InlineData("/s", new[] { "/i VCRedist.msi /quiet", "/i OnScreenDisplay.msi /quiet" })]
-	[InlineData("/Update", new[] { "/favms OnScreenDisplay.msi /norestart" })]
+	[InlineData("/Update", new[] { "/favms OnScreenDisplay.msi /quiet /norestart" })]
 	[InlineData("/UNINSTALL", new[] { "/uninstall OnScreenDisplay.msi /passive" })]
 	public void SwitchesRunSilentlyAndRemoveKeyWithSubkeys(string option, string[] expected)
 	{

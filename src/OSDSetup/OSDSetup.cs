@@ -62,7 +62,6 @@ namespace ObveRel
 					{
 						pr.Kill();
 						pr.WaitForExit();
-						break;
 					}
 				}
 			}
@@ -134,7 +133,7 @@ namespace ObveRel
 			{
 				// The /f repair options a, v, m and s force all files to be reinstalled, recache
 				// the package, and rewrite machine registry entries and shortcuts.
-				processInfo.Arguments = "/favms OnScreenDisplay.msi /norestart";
+				processInfo.Arguments = "/favms OnScreenDisplay.msi /quiet /norestart";
 			}
 			else if ( type == 4 )
 			{
